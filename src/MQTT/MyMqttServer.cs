@@ -1,8 +1,6 @@
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Hosting;
 using MQTTnet;
-using MQTTnet.Client;
-using MQTTnet.Client.Options;
 using MQTTnet.Server;
 using System;
 using System.Threading;
@@ -25,11 +23,11 @@ namespace Services.MQTT
         /// <returns>void</returns>
         public async Task Run(string topic, object payload, int port = 1883, string url = "test.mosquitto.org")
         {
-            var factory = new MqttFactory();
+            var factory = new MqttClientFactory();
             _client = factory.CreateMqttClient();
             var options = new MqttClientOptionsBuilder()
                 .WithClientId(Guid.NewGuid().ToString())
-                .WithTcpServer(url, port)
+                .WithTcpServer(Environment.GetEnvironmentVariable("MQTT_HOST") ?? url, port)
                 .WithCleanSession(true)
                 .Build();
             await _client.ConnectAsync(options, CancellationToken.None);

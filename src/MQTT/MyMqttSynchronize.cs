@@ -141,7 +141,7 @@ namespace Services.MQTT
                 var user = await _db.User.SingleOrDefaultAsync(x=>x.Id == userId);
 
                 //Send the user Object as Json throw MQTT Client
-                await PublishMessageAsync($"{channel}_Role_POST", JsonConvert.SerializeObject(user));
+                await PublishMessageAsync($"{channel}_User_POST", JsonConvert.SerializeObject(user));
 
                 //Send Users Roles
                 await SendUserRolesByUserId(userId, channel);

@@ -1,0 +1,9 @@
+namespace Services.Common
+{
+    public class Success<T> : OperationResultWithObject<T>
+    {
+        public Success(T result) : base(result)
+        {
+        }
+    }
+}

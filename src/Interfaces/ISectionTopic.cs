@@ -1,0 +1,8 @@
+using Models.Models;
+
+namespace Services.Interfaces
+{
+    public interface ISectionTopic : IGenericCRUD<SectionTopic>
+    {
+    }
+}

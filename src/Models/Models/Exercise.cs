@@ -1,0 +1,7 @@
+namespace Models.Models
+{
+    public class Exercise
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models.Models
+{
+    public class File
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Models.Models
+{
+    public class Institution
+    {
+        public int Id { get; set; }
+    }
+}

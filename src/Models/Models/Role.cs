@@ -1,0 +1,7 @@
+namespace Models.Models
+{
+    public class Role
+    {
+        public int Id { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Models.Models
+{
+    public class Topic
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public string ImageUrl { get; set; }
+        public int SubjectId { get; set; }
+        public int FileId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Models.ViewModels
+{
+    public class SectionStudentViewModel
+    {
+        public int Id { get; set; }
+        public string LastName { get; set; }
+        public string FirstName { get; set; }
+        public string MiddleName { get; set; }
+        public string Email { get; set; }
+        public string Address { get; set; }
+    }
+}
