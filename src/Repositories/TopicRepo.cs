@@ -58,14 +58,14 @@ namespace Services.Repositories
         {
             // courseId is matched against SubjectDegree.DegreeId; errors in this method reach the
             // caller instead of becoming Failure.
-            var subjectIds = Queryable.Select<SubjectDegree, int>(
-                Queryable.Where<SubjectDegree>(_db.SubjectDegree, s => s.DegreeId == courseId),
-                s => s.SubjectId)
+            var subjectIds = _db.SubjectDegree
+                .Where(s => s.DegreeId == courseId)
+                .Select(s => s.SubjectId)
                 .ToList();
 
             // Contains on the in-memory id list becomes an IN filter, so no subject ids means no
             // topics.
-            var list = await Queryable.Where<Topic>(_db.Topic, t => subjectIds.Contains(t.SubjectId)).ToListAsync<Topic>();
+            var list = await _db.Topic.Where(t => subjectIds.Contains(t.SubjectId)).ToListAsync();
             return new Success<List<Topic>>(list);
         }
 
@@ -73,11 +73,11 @@ namespace Services.Repositories
         {
             // Filtering Topic by these ids returns each topic once, even if linked to the section
             // twice.
-            var topicIds = Queryable.Select<SectionTopic, int>(
-                Queryable.Where<SectionTopic>(_db.SectionTopic, s => s.SectionId == sectionId),
-                st => st.TopicId)
+            var topicIds = _db.SectionTopic
+                .Where(s => s.SectionId == sectionId)
+                .Select(st => st.TopicId)
                 .ToList();
-            var list = await Queryable.Where<Topic>(_db.Topic, t => topicIds.Contains(t.Id)).ToListAsync<Topic>();
+            var list = await _db.Topic.Where(t => topicIds.Contains(t.Id)).ToListAsync();
             return new Success<List<Topic>>(list);
         }
     }

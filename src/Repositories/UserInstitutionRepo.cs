@@ -27,7 +27,9 @@ namespace Services.Repositories
         {
             try
             {
-                var institutions = await Queryable.Join(Queryable.Join(_db.UserInstitution, _db.User, t0 => t0.UserId, t1 => t1.Id, (t0, t1) => new { t0, t1 }), _db.Institution, pair => pair.t0.InstitutionId, t2 => t2.Id, (pair, t2) => new UserInstituionViewModel
+                var institutions = await _db.UserInstitution
+                    .Join(_db.User, t0 => t0.UserId, t1 => t1.Id, (t0, t1) => new { t0, t1 })
+                    .Join(_db.Institution, pair => pair.t0.InstitutionId, t2 => t2.Id, (pair, t2) => new UserInstituionViewModel
                 {
                     id = pair.t0.Id,
                     user = pair.t1,
@@ -52,14 +54,16 @@ namespace Services.Repositories
             {
                 // The id filter is applied before the joins, so only the matching pairing is
                 // joined.
-                UserInstituionViewModel institution = await Queryable.Join(Queryable.Join(
-                Queryable.Where<UserInstitution>(_db.UserInstitution, ui => ui.Id == id), _db.User, t0 => t0.UserId, t1 => t1.Id, (t0, t1) => new { t0, t1 }), _db.Institution, pair => pair.t0.InstitutionId, t2 => t2.Id, (pair, t2) => new UserInstituionViewModel
+                UserInstituionViewModel institution = await _db.UserInstitution
+                    .Where(ui => ui.Id == id)
+                    .Join(_db.User, t0 => t0.UserId, t1 => t1.Id, (t0, t1) => new { t0, t1 })
+                    .Join(_db.Institution, pair => pair.t0.InstitutionId, t2 => t2.Id, (pair, t2) => new UserInstituionViewModel
                 {
                     id = pair.t0.Id,
                     user = pair.t1,
                     institution = t2
-                }).FirstOrDefaultAsync<UserInstituionViewModel>();
-                return (new Success<UserInstituionViewModel>(institution));
+                }).FirstOrDefaultAsync();
+                return new Success<UserInstituionViewModel>(institution);
             }
             catch (Exception ex)
             {
