@@ -83,8 +83,8 @@ namespace Services.MQTT
         {
             using var scope = _scopeFactory.CreateScope();
             var _db = scope.ServiceProvider.GetRequiredService<AppDBContext>();
-            var subject = await _db.Subject.ToListAsync();
-            foreach (var item in subject)
+            var subjectsList = await _db.Subject.ToListAsync();
+            foreach (var item in subjectsList)
             {
                 await PublishMessageAsync($"{channel}_Subject_POST", JsonConvert.SerializeObject(item));
             }
@@ -99,8 +99,8 @@ namespace Services.MQTT
         {
             using var scope = _scopeFactory.CreateScope();
             var _db = scope.ServiceProvider.GetRequiredService<AppDBContext>();
-            var subject = await _db.Course.ToListAsync();
-            foreach (var course in subject)
+            var coursesList = await _db.Course.ToListAsync();
+            foreach (var course in coursesList)
             {
                 await PublishMessageAsync($"{channel}_Course_POST", JsonConvert.SerializeObject(course));
             }

@@ -150,20 +150,19 @@ namespace Services.MQTT
         }
 
         /// <summary>
-        /// Same fan-out as createTopicForEntity, but the payload is only the id. The loop variable
-        /// holds institution ids despite its name.
+        /// Same fan-out as createTopicForEntity, but the payload is only the id.
         /// </summary>
         public async Task<List<DictionaryOwn>> createDeleteTopicForEntity<T>(int id, string method)
             where T : class
         {
             List<DictionaryOwn> topics = new List<DictionaryOwn>();
 
-            foreach (int courseId in await _db.Institution.Select(c => c.Id)
+            foreach (int institutionId in await _db.Institution.Select(c => c.Id)
                 .ToListAsync())
             {
                 topics.Add(new DictionaryOwn()
                 {
-                    Key = string.Format("{0}_{1}_{2}", courseId, typeof(T).Name, method),
+                    Key = string.Format("{0}_{1}_{2}", institutionId, typeof(T).Name, method),
                     Value = id
                 });
             }

@@ -35,12 +35,12 @@ namespace Services.Repositories
                 )
                 .Join(
                 _db.SectionHeader,
-                t1 => t1.t0.SectionId,
+                pair => pair.t0.SectionId,
                 t2 => t2.Id,
-                (t1, t2) => new
+                (pair, t2) => new
                 {
-                    Id = t1.t0.Id,
-                    UserObject = t1.t1,
+                    Id = pair.t0.Id,
+                    UserObject = pair.t1,
                     SectionObject = t2
                 })
                 .ToListAsync();
