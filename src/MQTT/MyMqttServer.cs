@@ -24,15 +24,21 @@ namespace Services.MQTT
         public async Task Run(string topic, object payload, int port = 1883, string url = "test.mosquitto.org")
         {
             var factory = new MqttClientFactory();
-            _client = factory.CreateMqttClient();
+            using IMqttClient client = _client = factory.CreateMqttClient();
             var options = new MqttClientOptionsBuilder()
                 .WithClientId(Guid.NewGuid().ToString())
                 .WithTcpServer(Environment.GetEnvironmentVariable("MQTT_HOST") ?? url, port)
                 .WithCleanSession(true)
                 .Build();
-            await _client.ConnectAsync(options, CancellationToken.None);
-            await PublishMessageAsync(_client, topic, payload.ToString());
-            await _client.DisconnectAsync();
+            try
+            {
+                await _client.ConnectAsync(options, CancellationToken.None);
+                await PublishMessageAsync(_client, topic, payload.ToString());
+            }
+            finally
+            {
+                await _client.DisconnectAsync();
+            }
         }
 
         /// <summary>
@@ -75,10 +81,12 @@ namespace Services.MQTT
         /// </summary>
         /// <param name="cancellationToken">Cancellation Token</param>
         /// <returns></returns>
-        public Task StopAsync(CancellationToken cancellationToken)
+        public async Task StopAsync(CancellationToken cancellationToken)
         {
-            _client.DisconnectAsync();
-            return Task.CompletedTask;
+            if (_client != null && _client.IsConnected)
+            {
+                await _client.DisconnectAsync();
+            }
         }
 
 

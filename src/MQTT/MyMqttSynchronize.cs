@@ -29,7 +29,7 @@ namespace Services.MQTT
         public async Task MessageReceivedHandler(MqttApplicationMessageReceivedEventArgs e)
         {
             var message = Encoding.UTF8.GetString(e.ApplicationMessage.Payload);
-            if (e.ApplicationMessage.Topic == "CHANNEL")
+            if (e.ApplicationMessage.Topic == "CHANNEL" && int.TryParse(message, out _))
             {
                 await SendRolesByInstitutionId(int.Parse(message));
                 await SendSubjectsByInstitutionId(int.Parse(message));

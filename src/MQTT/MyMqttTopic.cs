@@ -115,9 +115,12 @@ namespace Services.MQTT
 
         public async Task<DictionaryOwn> getDeleteTopicBySectionId(int sectionId)
         {
-            // FirstOrDefaultAsync yields null for an unknown sectionId, so the InstitutionId read
-            // below then throws NullReferenceException.
+            // An unknown sectionId gives null, as in getDeleteTopicById.
             SectionHeader section = await _db.SectionHeader.FirstOrDefaultAsync(x => x.Id == sectionId);
+            if (section == null)
+            {
+                return null;
+            }
             return new DictionaryOwn()
             {
                 Key = string.Format("{0}_SectionHeader_DELETE", section.InstitutionId),
